@@ -1,5 +1,4 @@
 using BillApp.Data;
-using BillApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;

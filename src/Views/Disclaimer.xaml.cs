@@ -1,5 +1,4 @@
 using BillApp.Data;
-using BillApp.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
