@@ -82,9 +82,8 @@ namespace BillApp.Views
                         // "UM" updates the mobile number; the argument positions follow the
                         // ProcessAsync signature, so only the fourth carries the number.
                         var res = await App.TodoManager.ProcessAsync("UM", lblUsername.Text, "", txtMobileNumber.Text, "", "");
-                        // An empty reply is treated as a connection problem. A null reply passes
-                        // this check and would fail in JArray.Parse.
-                        if (res != "")
+                        // A null or empty reply is treated as a connection problem.
+                        if (res != null && res != "")
                         {
                             JArray jObject = JArray.Parse(System.Convert.ToString(res));
                             string messageFlag = jObject[0]["MessageFlag"].ToString();
@@ -128,7 +127,7 @@ namespace BillApp.Views
 
                     // "UE" updates the e-mail; here the fifth argument carries the address.
                     var res = await App.TodoManager.ProcessAsync("UE", lblUsername.Text, "", "", txtEmailID.Text, "");
-                    if (res != "")
+                    if (res != null && res != "")
                     {
                         JArray jObject = JArray.Parse(System.Convert.ToString(res));
                         string messageFlag = jObject[0]["MessageFlag"].ToString();

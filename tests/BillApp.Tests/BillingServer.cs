@@ -68,11 +68,24 @@ namespace BillApp.Tests
             get { lock (output) return output.ToArray(); }
         }
 
-        /// <summary>The last SMS the gateway stand-in printed for this mobile number.</summary>
-        public string LastSms(string mobile)
+        /// <summary>
+        /// The count-th SMS that the gateway stand-in printed for this mobile number, waiting for
+        /// the server's output to arrive.
+        /// </summary>
+        public string Sms(string mobile, int count = 1)
         {
-            return Output.Last(line => line.StartsWith("SMS to " + mobile + ": "));
+            for (var tries = 0; tries < 600; tries++)
+            {
+                var messages = Output.Where(line => line.StartsWith("SMS to " + mobile + ": ")).ToArray();
+                if (messages.Length >= count)
+                    return messages[count - 1];
+                Thread.Sleep(100);
+            }
+            throw new InvalidOperationException("No SMS to " + mobile + " in: " + string.Join("\n", Output));
         }
+
+        /// <summary>The mPIN of the count-th SMS to this mobile number, as the user reads it.</summary>
+        public string Pin(string mobile, int count = 1) => Sms(mobile, count).Split(' ').Last().TrimEnd('.');
 
         public void Dispose()
         {

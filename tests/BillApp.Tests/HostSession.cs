@@ -13,9 +13,11 @@ namespace BillApp.Tests
     /// </summary>
     public static class HostSession
     {
-        public static string[] Run(BillingServer server, params object[] commands)
+        public static string[] Run(BillingServer server, params object[] commands) => Run(server.SoapUrl, commands);
+
+        public static string[] Run(string soapUrl, params object[] commands)
         {
-            Environment.SetEnvironmentVariable("BILLAPP_SOAP_URL", server.SoapUrl);
+            Environment.SetEnvironmentVariable("BILLAPP_SOAP_URL", soapUrl);
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
