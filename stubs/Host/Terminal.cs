@@ -97,8 +97,13 @@ namespace Host
                     break;
                 case "tap":
                     var view = Find(argument) ?? Views(Top).OfType<Button>().FirstOrDefault(b => b.Text == argument);
-                    if (view is Button button && button.IsEnabled)
-                        button.SendClicked();
+                    if (view is Button button)
+                    {
+                        if (button.IsEnabled)
+                            button.SendClicked();
+                        else
+                            Console.WriteLine("The button " + argument + " is disabled.");
+                    }
                     else if (view?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                         tap.SendTapped(view);
                     else
