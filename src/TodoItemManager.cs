@@ -26,9 +26,8 @@ namespace BillApp
             }
             catch (Exception)
             {
-                // A null Task makes an awaiting caller throw NullReferenceException, not get a
-                // null string.
-                return null;
+                // The awaiting caller gets a null string, as for a failed call.
+                return Task.FromResult<string>(null);
             }
         }
         /// <summary>
@@ -42,7 +41,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         /// <summary>
@@ -56,7 +55,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         /// <summary>
@@ -71,7 +70,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> SendSMSAsync(string ProcessType, string UserID, string UserPass, string MobileNo)
@@ -82,7 +81,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> ProcessComplaintAsync(string ComplaintCd, string UserID, string AccountName, string AccountNumber, string MobileNo, string Complaint)
@@ -93,7 +92,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> ProcessComplaintWithTypesAsync(string ComplaintDesc, string UserID, string AccountName, string AccountNumber, string MobileNo, string Complaint)
@@ -104,7 +103,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> ProcessFeedBackAsync(string ProcessType, string UserID, string ModuleName, string FeedBack)
@@ -115,7 +114,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> FetchHolidayMsgAsync(string Msg)
@@ -126,7 +125,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
         public Task<string> GetAppVersionAsync(string Version, string Platform)
@@ -137,7 +136,7 @@ namespace BillApp
             }
             catch (Exception)
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
         }
     }

@@ -37,9 +37,8 @@ namespace BillApp.Views
         }
         private void onBack(object sender,EventArgs e)
         {
-            // Back pushes a new GuestLanding as a modal, so modal pages stack up and are never
-            // popped.
-            Navigation.PushModalAsync (new GuestLanding());
+            // GuestLanding opened this page, so popping it returns there.
+            Navigation.PopModalAsync ();
         }
         /// <summary>
         /// Returning true stops the system back action, so the hardware button goes through onBack

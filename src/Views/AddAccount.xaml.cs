@@ -149,7 +149,9 @@ namespace BillApp.Views
             if (e.SelectedItem == null)
             {
                 // SelectedItem becomes null when the selection is cleared or the list is reloaded,
-                // and that must not enable the buttons.
+                // and then there is nothing to cancel or delete.
+                btnCancel.IsEnabled = false;
+                btnDelete.IsEnabled = false;
                 return; //Needed for Lists on Windows Platform
             }
             btnCancel.IsEnabled = true;
@@ -169,8 +171,7 @@ namespace BillApp.Views
             {
                 stk1.IsVisible = true;
                 act1.IsRunning = true;
-                // Both buttons are enabled only after a selection, but if the selection has been
-                // cleared SelectedItem is no longer an Accounts and this line throws.
+                // Both buttons are enabled only while an account is selected.
                 String NickName = (lstvwAccount.SelectedItem as Accounts).NickName;
                 String ConsumerNumber = (lstvwAccount.SelectedItem as Accounts).ConsumerNumber;
 

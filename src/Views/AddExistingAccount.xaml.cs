@@ -17,8 +17,7 @@ namespace BillApp.Views
         {
             InitializeComponent();
 
-            // If a session key is missing, the label keeps its XAML text. That text is then sent
-            // as the user ID or mobile number in every request below.
+            // If a session key is missing, the page says so and loads nothing.
             if (Application.Current.Properties.ContainsKey("userName"))
             {
                 var userName = Application.Current.Properties["userName"] as String;
@@ -26,9 +25,9 @@ namespace BillApp.Views
             }
             else
             {
-                // This alert is not awaited, so the constructor goes on and starts the requests
-                // anyway.
+                // A constructor cannot await the alert, so it returns before the requests.
                 DisplayAlert("Failed", "Session TimeOut", "OK");
+                return;
             }
 
             if (Application.Current.Properties.ContainsKey("userMobileNo"))
@@ -39,6 +38,7 @@ namespace BillApp.Views
             else
             {
                 DisplayAlert("Failed", "Session TimeOut", "OK");
+                return;
             }
 
             // These three loaders are async void and are not awaited. Each one runs up to its
@@ -254,6 +254,8 @@ namespace BillApp.Views
                             await this.DisplayAlert("Failed", messageDes, "OK");
                         }
                     }
+                    // Cleared after a failure too, so the row can be tapped again to retry.
+                    lstvwAddedAccounts.SelectedItem = null;
                 }
                 else
                 {
@@ -308,6 +310,7 @@ namespace BillApp.Views
                             await this.DisplayAlert("Failed", messageDes, "OK");
                         }
                     }
+                    lstvwNonAddedAccounts.SelectedItem = null;
                 }
                 else
                 {
@@ -336,10 +339,10 @@ namespace BillApp.Views
                     int cnt = 0;
 
                     var data = new List<Accounts>();
-                    // This works on the list object currently bound. The reloads below assign a
-                    // new list rather than changing this one, so the loop is not disturbed by
-                    // them.
-                    data = lstvwAddedAccounts.ItemsSource as List<Accounts>;
+                    // This works on the list object currently bound, or on the empty list when none
+                    // is bound yet. The reloads below assign a new list rather than changing this
+                    // one, so the loop is not disturbed by them.
+                    data = lstvwAddedAccounts.ItemsSource as List<Accounts> ?? data;
                     foreach (var record in data)
                     {
                         string acc = record.ConsumerNumber;
@@ -396,7 +399,7 @@ namespace BillApp.Views
                     int cnt = 0;
 
                     var data = new List<Accounts>();
-                    data = lstvwNonAddedAccounts.ItemsSource as List<Accounts>;
+                    data = lstvwNonAddedAccounts.ItemsSource as List<Accounts> ?? data;
                     foreach (var record in data)
                     {
                         string acc = record.ConsumerNumber;
@@ -457,9 +460,8 @@ namespace BillApp.Views
 
         private void onBack(object sender, EventArgs e)
         {
-            // The landing page is pushed as a new modal page rather than popping this one, so this
-            // page stays on the navigation stack underneath it.
-            Navigation.PushModalAsync(new Landing());
+            // Landing opened this page, so popping it returns there.
+            Navigation.PopModalAsync();
         }
 
         protected override bool OnBackButtonPressed()

@@ -11,12 +11,11 @@ namespace BillApp.Views
     {
         Util util = new Util();
         /// <summary>
-        /// Static, so account names gathered by earlier instances of this page stay in the set.
-        /// Duplicates collapse, and the first element can come from an earlier session.
+        /// The account names of the user of this page. Duplicates collapse.
         /// </summary>
-        private static HashSet<string> ActNames = new HashSet<string>();
+        private HashSet<string> ActNames = new HashSet<string>();
         /// <summary>
-        /// Static like ActNames, so month entries accumulate across page instances.
+        /// Static, so month entries accumulate across page instances.
         /// </summary>
         private static HashSet<string> BillMthYrNames = new HashSet<string>();
 
@@ -31,6 +30,7 @@ namespace BillApp.Views
             else
             {
                 DisplayAlert("Failed", "Session TimeOut", "OK");
+                return;
             }
             // Both loads are started without awaiting and run side by side. Each one sets and
             // clears the same spinner, so the first to finish hides it while the other may still
@@ -56,14 +56,10 @@ namespace BillApp.Views
                         {
                             ActNames.Add(jsndata[i]["AccountName"].ToString());
                         }
-                        // With a set that has grown over time, ElementAt(0) is not guaranteed to
-                        // be an account returned by this response.
                         txtAccount.Text = ActNames.ElementAt(0).ToString();
                     }
                     else
                     {
-                        // The reset only happens on an empty array. A non-empty response adds to
-                        // the set and never replaces it.
                         ActNames = new HashSet<string>();
                     }
                 }
@@ -176,12 +172,12 @@ namespace BillApp.Views
 
         private string getMonth(string Month)
         {
-            // Only the first three letters are read, so "September 2023" and "Sep" both map to
-            // "09". Input shorter than three characters throws from Substring.
-            Month = Month.ToString().Trim().Substring(0, 3).ToUpper();
-            // The year is always the current two-digit year, never the one in the selected text.
-            // For example, "Dec" chosen in January 2025 gives "2512", not "2412".
-            string yr = DateTime.Now.ToString("yy");
+            // The year is the last two digits of the selected text, so "December 2024" gives
+            // "2412". Of the month only the first three letters are read. Input shorter than three
+            // characters throws from Substring.
+            Month = Month.ToString().Trim();
+            string yr = Month.Substring(Month.Length - 2);
+            Month = Month.Substring(0, 3).ToUpper();
             switch (Month)
             {
                 case "JAN":
@@ -249,9 +245,8 @@ namespace BillApp.Views
 
         void onBack(object sender, EventArgs e)
         {
-            // Pushes a new modal Landing page instead of popping this one, so each back press adds
-            // another page to the modal stack.
-            Navigation.PushModalAsync(new Landing());
+            // Pops this page to return to the one that opened it.
+            Navigation.PopModalAsync();
         }
 
         void onPayBill(object sender, EventArgs e)

@@ -154,7 +154,9 @@ namespace BillApp.Views
                     }
                     else
                     {
-                        // On no data the previous account's rows stay bound to the list.
+                        // On no data the previous account's header and rows are cleared.
+                        lblConsumer.Text = lblName.Text = lblCycle.Text = lblWard.Text = "";
+                        this.lstvwBillHistory.ItemsSource = null;
                         await DisplayAlert("Success", "No Data Found", "OK");
                     }
                 }

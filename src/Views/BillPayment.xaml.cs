@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -93,9 +94,8 @@ namespace BillApp.Views
         }
         private void onBack(object sender, EventArgs e)
         {
-            // Pushes Landing as a new modal page instead of popping this one, so each back press
-            // adds another page to the modal stack.
-            Navigation.PushModalAsync(new Landing());
+            // Pops this page to return to the one that opened it.
+            Navigation.PopModalAsync();
         }
         protected override bool OnBackButtonPressed()
         {
@@ -200,7 +200,7 @@ namespace BillApp.Views
                 {
                     await DisplayAlert("Error", "User Mobile Number Required.", "OK");
                 }
-                else if (lblBillAmount.Text == null || lblBillAmount.Text == "" || Convert.ToInt32(lblBillAmount.Text) <= 0)
+                else if (lblBillAmount.Text == null || lblBillAmount.Text == "" || Convert.ToDecimal(lblBillAmount.Text, CultureInfo.InvariantCulture) <= 0)
                 {
                     await DisplayAlert("Error", "Bill Amount Required.", "OK");
                 }
@@ -213,7 +213,7 @@ namespace BillApp.Views
                     // The link carries the billing month in the AccountName parameter, not
                     // txtAccount.Text; every value is escaped with Uri.EscapeDataString so spaces
                     // or ampersands in a field cannot split the query string.
-                    string payment1 = "http://billpay.example/Payment/Pay.aspx?ProcessType=BP&UserID=" + Uri.EscapeDataString(lblUserID.Text) + "&AccountName=" + Uri.EscapeDataString(lblBillingMonth.Text.ToString().Trim()) + "&AccountNo=" + Uri.EscapeDataString(lblAccountNumber.Text) + "&MobileNo=" + Uri.EscapeDataString(lblUserMobileNo.Text) + "&BillAmount=" + Uri.EscapeDataString(lblBillAmount.Text) + "&PaymentType=Debit&VendorName=CCAvenue";
+                    string payment1 = "https://billpay.example/Payment/Pay.aspx?ProcessType=BP&UserID=" + Uri.EscapeDataString(lblUserID.Text) + "&AccountName=" + Uri.EscapeDataString(lblBillingMonth.Text.ToString().Trim()) + "&AccountNo=" + Uri.EscapeDataString(lblAccountNumber.Text) + "&MobileNo=" + Uri.EscapeDataString(lblUserMobileNo.Text) + "&BillAmount=" + Uri.EscapeDataString(lblBillAmount.Text) + "&PaymentType=Debit&VendorName=CCAvenue";
                     if (Application.Current.Properties.ContainsKey("paylinkUrl"))
                     {
                         Application.Current.Properties.Remove("paylinkUrl");

@@ -75,9 +75,9 @@ namespace BillApp.Views
                         var messageFlag = Rtemp[0]["MessageFlag"].ToString();
                         var messageDes = Rtemp[0]["MessageDes"].ToString();
                         var messageOutput = Rtemp[0]["MessageOutput"].ToString();
-                        // The alert is titled "Success" for every reply; only a MessageFlag of "S"
-                        // goes on to the login page.
-                        await DisplayAlert("Success", messageDes, "OK");
+                        // Only a MessageFlag of "S" is titled "Success" and goes on to the login
+                        // page.
+                        await DisplayAlert(messageFlag == "S" ? "Success" : "Failed", messageDes, "OK");
                         if (messageFlag == "S")
                         {
                             await Navigation.PushModalAsync(new Login());

@@ -74,9 +74,18 @@ namespace BillApp.Views
                                 ActNames.Add(jResults[cc]["AccountName"].ToString());
                             }
 
-                            // Shows the first loaded name as the default account. Its account
-                            // number is only fetched once the user picks an account.
+                            // Shows the first loaded name as the default account and fetches its
+                            // account number, as a pick does.
                             txtAccount.Text = ActNames.ElementAt(0).ToString();
+                            string accountData = await App.TodoManager.GetUserDetailsAsync("BP", lblUserID.Text, "", txtAccount.Text.ToString().Trim(), "", "0");
+                            if (accountData != null && accountData != "")
+                            {
+                                var jAccount = JArray.Parse(Convert.ToString(accountData));
+                                if (jAccount.Count > 0)
+                                {
+                                    lblAccountNumber.Text = jAccount[0]["ACCNO"].ToString();
+                                }
+                            }
 
 
                         }
@@ -124,6 +133,8 @@ namespace BillApp.Views
             if (result != "Cancel" && result != null)
             {
                 txtAccount.Text = result.ToString().Trim();
+                // The earlier account's number goes, so it is never sent with this account.
+                lblAccountNumber.Text = "";
 
 
                 if (util.CheckInternetConnection())

@@ -225,10 +225,11 @@ namespace BillApp.Views
                         
 
 
-                        // A blank number only raises an alert. The dial button is shown only when
-                        // a number is present.
+                        // A blank number hides the dial button and raises an alert. The button is
+                        // shown only when a number is present.
                         if ((jResults[0]["WardLandLineNumber"]).ToString().Trim() == "")
                         {
+                            btnDial.IsVisible = false;
                             await DisplayAlert("Error", "Ward LandLine Number is Not available", "OK");
                             
                         }
@@ -242,6 +243,7 @@ namespace BillApp.Views
 
                        if ((jResults[0]["WardCallCenterNumber"]).ToString().Trim() == "")
                         {
+                            btnCallCenterDial.IsVisible = false;
                             await DisplayAlert("Error", "Call Center Number is Not available", "OK");
                             
                         }
@@ -251,10 +253,10 @@ namespace BillApp.Views
                             btnCallCenterDial.Text = (jResults[0]["WardCallCenterNumber"]).ToString().Trim();
                         }
                    
-                       // The alert appears only for a non-empty value without '@'. An empty value
-                       // goes to the else branch, so the button is shown with empty text.
-                       if ((jResults[0]["WardEmailID"]).ToString().Trim() != "" && (!(jResults[0]["WardEmailID"]).ToString().Trim().Contains("@")))
+                       // An empty value, or one without '@', hides the button and raises the alert.
+                       if ((jResults[0]["WardEmailID"]).ToString().Trim() == "" || (!(jResults[0]["WardEmailID"]).ToString().Trim().Contains("@")))
                         {
+                            btnEmail.IsVisible = false;
                             await DisplayAlert("Error", "Ward Email ID is Not available", "OK");
                             
                         }
@@ -270,8 +272,8 @@ namespace BillApp.Views
                     }
                     else
                     {
-                        // No row for the account clears the labels and hides the dial and e-mail
-                        // buttons.
+                        // No row for the account clears the labels and hides the dial, call-centre
+                        // and e-mail buttons.
                         lblConsumerName.Text = "";
                         lblAccountNumber.Text = "";
                         lblCycle.Text = "";
@@ -279,6 +281,7 @@ namespace BillApp.Views
                         lblWARDNAME.Text = "";
                         lblwardaddress.Text = "";
                         btnDial.IsVisible = false;
+                        btnCallCenterDial.IsVisible = false;
                         btnEmail.IsVisible = false;
                         await DisplayAlert("Success", "No Data Found", "OK");
 

@@ -18,13 +18,13 @@ namespace BillApp.Views
 
 
         /// <summary>
-        /// Back from the disclaimer opens AboutUs as a new modal page.
+        /// Back from the disclaimer returns to AboutUs, which opened it.
         /// </summary>
         void onBack(object sender, EventArgs e)
         {
 
          
-            Navigation.PushModalAsync(new AboutUs());
+            Navigation.PopModalAsync();
         }
 
         /// <summary>

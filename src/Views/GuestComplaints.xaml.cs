@@ -34,7 +34,7 @@ namespace BillApp.Views
                 {
                     await DisplayAlert("Error", "Complaint Type is Required.", "OK");
                 }
-                else if (txtMobileNumber.Text == null)
+                else if (txtMobileNumber.Text == null || txtMobileNumber.Text.Trim() == "")
                 {
                     await DisplayAlert("Error", "Mobile Number is Required.", "OK");
                 }

@@ -19,7 +19,7 @@ namespace BillApp.Views
             // The guest page has no user name, so the greeting is fixed.
             lblMsg.Text = "WELCOME : " + "GUEST";
             lblECS.FontSize = Device.OnPlatform(12, Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Small, typeof(Label)));
-            // Not awaited: the marquee loop runs for the life of the page and never returns.
+            // Not awaited: the marquee loop runs while the page is shown.
             FetchECSMsg();
 
             // Clears any pay link left by an earlier session so guest pages do not pick it up.
@@ -29,12 +29,14 @@ namespace BillApp.Views
         }
 
         /// <summary>
-        /// Endless marquee: blank the text, move the label off to the right in 300 ms, then scroll
-        /// the message left over 9000 ms. Width is re-read each pass because it is 0 until layout
-        /// has run.
+        /// Marquee: blank the text, move the label off to the right in 300 ms, then scroll the
+        /// message left over 9000 ms. Width is re-read each pass because it is 0 until layout has
+        /// run. OnDisappearing ends the loop after its pass, and OnAppearing starts it again.
         /// </summary>
+        bool ecsShown = true, ecsRunning;
         async void FetchECSMsg() {
-            while (true) {
+            ecsRunning = true;
+            while (ecsShown) {
                 // Half the combined width moves the label fully past either edge; e.g. a 360 page
                 // and a 640 label give 500 each way.
                 double width1 = StkGuestLandingPage.Width + lblECS.Width;
@@ -43,6 +45,19 @@ namespace BillApp.Views
                 lblECS.Text = "Avail Benefits of ECS. To get started Register in App FIRST !!!";
                 await lblECS.TranslateTo(-(width1 / 2), 0, 9000, Easing.Linear);
             }
+            ecsRunning = false;
+        }
+
+        protected override void OnAppearing() {
+            base.OnAppearing();
+            ecsShown = true;
+            if (!ecsRunning)
+                FetchECSMsg();
+        }
+
+        protected override void OnDisappearing() {
+            base.OnDisappearing();
+            ecsShown = false;
         }
 
         void onQuickPay(object sender, EventArgs e)

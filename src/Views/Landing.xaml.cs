@@ -27,8 +27,7 @@ namespace BillApp.Views
                 WinPhone: Device.GetNamedSize(NamedSize.Micro, typeof(Label))
             );
             
-            // Not awaited: this starts an endless animation loop that runs for the life of the
-            // page.
+            // Not awaited: this starts the animation loop, which runs while the page is shown.
             FetchECSMsg();
 
             // A pay link left in the shared properties from an earlier screen is dropped on
@@ -137,13 +136,16 @@ namespace BillApp.Views
         }
 
         /// <summary>
-        /// Scrolls the banner text across the screen forever: it jumps right with the text blanked,
-        /// then glides left over 9 seconds. The width is read again on each pass, so a layout
-        /// change is picked up on the next cycle.
+        /// Scrolls the banner text across the screen while the page is shown: it jumps right with
+        /// the text blanked, then glides left over 9 seconds. The width is read again on each pass,
+        /// so a layout change is picked up on the next cycle. OnDisappearing ends the loop after
+        /// its pass, and OnAppearing starts it again.
         /// </summary>
+        bool ecsShown = true, ecsRunning;
         private async void FetchECSMsg()
         {
-            while (true)
+            ecsRunning = true;
+            while (ecsShown)
             {
                 double width = StkLandingPage.Width + lblECS.Width;
                 lblECS.Text = "";
@@ -151,6 +153,21 @@ namespace BillApp.Views
                 lblECS.Text = "Avail Benefits of ECS. To get started click on Register For ECS !!!";
                 await lblECS.TranslateTo(-(width / 2), 0, 9000, Easing.Linear);
             }
+            ecsRunning = false;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ecsShown = true;
+            if (!ecsRunning)
+                FetchECSMsg();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ecsShown = false;
         }
 
         /// <summary>
@@ -188,7 +205,8 @@ namespace BillApp.Views
             else
             {
                 await DisplayAlert("Info", "Please Check Internet Connection.", "OK");
-                await this.Navigation.PushModalAsync(new Landing());
+                // Tries again on this page once the alert is closed.
+                FetchHolidayMsg();
             }
         }
         /// <summary>

@@ -101,10 +101,10 @@ namespace BillApp.Views
                 {
                     string strLogin = await App.TodoManager.ProcessAsync("L", txtUsername.Text, txtPassword.Text, "", "", "");
 
-                    if ((strLogin != null) && (strLogin != ""))
+                    // "[]" is excluded, as in GetVersion, so that indexing row 0 does not throw.
+                    if ((strLogin != null) && (strLogin != "") && (strLogin != "[]"))
                     {
                         JArray jResult = JArray.Parse(Convert.ToString(strLogin));
-                        // Assumes at least one row in the reply; an empty array throws here.
                         string messageFlag = jResult[0]["MessageFlag"].ToString();
                         string messageDes = jResult[0]["MessageDes"].ToString();
                         string output = jResult[0]["MessageOutput"].ToString();

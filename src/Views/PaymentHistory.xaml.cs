@@ -132,6 +132,8 @@ namespace BillApp.Views
                     }
                     else
                     {
+                        lblConsumer.Text = lblName.Text = lblCycle.Text = lblWard.Text = "";
+                        lstvwPayHistory.ItemsSource = null;
                         await this.DisplayAlert("Success", "No Data Found", "OK");
                     }
                 }

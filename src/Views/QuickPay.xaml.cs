@@ -2,6 +2,7 @@ using BillApp.Data;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace BillApp.Views
@@ -110,13 +111,13 @@ namespace BillApp.Views
                 {
                     await this.DisplayAlert("Error", "User Mobile Number Required.", "OK");
                 }
-                else if (lblBillAmount.Text == null || lblBillAmount.Text == "" || Convert.ToInt32(lblBillAmount.Text) <= 0)
+                else if (lblBillAmount.Text == null || lblBillAmount.Text == "" || Convert.ToDecimal(lblBillAmount.Text, CultureInfo.InvariantCulture) <= 0)
                 {
                     await this.DisplayAlert("Error", "Bill Amount Required.", "OK");
                 }
                 else
                 {
-                    var URL = "http://www.billing.example/Payment/Pay.aspx?ProcessType=QP&UserID=Guest&AccountName=" + Uri.EscapeDataString(lblBillingMonth.Text.Trim()) + "&AccountNo=" + Uri.EscapeDataString(lblAccountNumber.Text) + "&MobileNo=" + Uri.EscapeDataString(txtMobileNumber.Text) + "&BillAmount=" + Uri.EscapeDataString(lblBillAmount.Text) + "&PaymentType=Guest&VendorName=CCAvenue";
+                    var URL = "https://www.billing.example/Payment/Pay.aspx?ProcessType=QP&UserID=Guest&AccountName=" + Uri.EscapeDataString(lblBillingMonth.Text.Trim()) + "&AccountNo=" + Uri.EscapeDataString(lblAccountNumber.Text) + "&MobileNo=" + Uri.EscapeDataString(txtMobileNumber.Text) + "&BillAmount=" + Uri.EscapeDataString(lblBillAmount.Text) + "&PaymentType=Guest&VendorName=CCAvenue";
 
                     if (Application.Current.Properties.ContainsKey("paylinkUrl"))
                     {

@@ -94,6 +94,8 @@ namespace BillApp.Views
                 // the current selection.
                 if(action != "Cancel" && action != null){
                     txtAccount.Text = (action).ToString().Trim();
+                    // The earlier account's number goes, so it is never sent with this account.
+                    lblAccountNumber.Text = "";
                     if(util.CheckInternetConnection()){
                         stk1.IsVisible= true;
                         act1.IsRunning = true;

@@ -42,13 +42,11 @@ namespace BillApp.Views
                     {
                         Navigation.PopModalAsync();
                         ScanResult = result.Text;
-                        if(ScanResult != ""){
-                            // Characters 7 to 15 are the consumer number, and characters 17 to 26
-                            // are the amount. Shorter scans throw here.
+                        // Characters 7 to 15 are the consumer number, and characters 17 to 26
+                        // are the amount. A shorter scan, or one without digits there, is not a
+                        // bill and is left alone.
+                        if(ScanResult.Length >= 27 && long.TryParse(ScanResult.Substring(17,10), out long amt)){
                             var s = ScanResult.Substring(7,9);
-                            // Int16 caps the amount at 32767, and non-digit text throws a
-                            // FormatException.
-                            var amt =Convert.ToInt16(ScanResult.Substring(17,10));
                             var res = "ConsumerNo : "+s+" ,BillAmt : "+amt+"";
                             DisplayAlert("BillResult", res, "OK");
                             // QuickPay is expected to read the consumer number from this property.
@@ -91,9 +89,8 @@ namespace BillApp.Views
                     {
                         Navigation.PopModalAsync();
                         ScanResult = result.Text;
-                        if(ScanResult != ""){
+                        if(ScanResult.Length >= 27 && long.TryParse(ScanResult.Substring(17,10), out long amt)){
                             var s = ScanResult.Substring(7,9);
-                            var amt =Convert.ToInt16(ScanResult.Substring(17,10));
                             var res = "ConsumerNo : "+s+" , BillAmt : "+amt+"";
                             DisplayAlert("BillResult", res, "OK");
                             Application.Current.Properties.Add("ScanResult",(s).ToString());

@@ -10,10 +10,10 @@ namespace BillApp.Views
             InitializeComponent();
         }
         private void onBack(object sender, EventArgs e){
-            Navigation.PushModalAsync(new AboutUs());
+            Navigation.PopModalAsync();
         }
         /// <summary>
-        /// Consumes the hardware back press and opens AboutUs as a new modal page.
+        /// Consumes the hardware back press and returns to AboutUs, which opened this page.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {

@@ -68,14 +68,14 @@ namespace BillApp.Views
         }
         void onBack(object sender, EventArgs e)
         {
-            this.Navigation.PushModalAsync(new GuestLanding());
+            this.Navigation.PopModalAsync();
         }
 
         protected override bool OnBackButtonPressed()
         {
             onBack(null, null);
-            // Returning true consumes the hardware back press so the app stays open, and the guest
-            // landing page is pushed instead.
+            // Returning true consumes the hardware back press so the app stays open, and this page
+            // is popped back to the guest landing page instead.
             return true;
         }
 

@@ -35,10 +35,10 @@ namespace BillApp.Views
         }
         private void onBack(object sender, EventArgs e)
         {
-            Navigation.PushModalAsync(new UsefulLinks());
+            Navigation.PopModalAsync();
         }
         /// <summary>
-        /// Back opens the links page as a new modal and never pops this one.
+        /// Back pops this page, returning to the links page that opened it.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {

@@ -1,5 +1,6 @@
 // Part of the stand-in for the biller's billing server: its data and the operations the app calls.
 // Every answer is worked out from the request and the data; changes stay in memory.
+using System.Globalization;
 using System.Text.Json;
 
 namespace BillingService
@@ -171,7 +172,7 @@ namespace BillingService
                     return data.Payments.Where(p => p.AccountNumber == linked).Select(p => new
                     {
                         AccountNo = owner.AccountNumber, CustName = owner.Name, Cycle = owner.Cycle, Ward = owner.Ward,
-                        BillMonth = BillOf(p)?.BillMonth ?? p.BillingMonth, BillAmount = BillOf(p)?.Amount.ToString() ?? "",
+                        BillMonth = BillOf(p)?.BillMonth ?? p.BillingMonth, BillAmount = BillOf(p)?.Amount.ToString(CultureInfo.InvariantCulture) ?? "",
                         BillAmountPaid = p.Amount.ToString(), p.OrderStatus, p.TrackingID, p.CreatedOn
                     });
                 case "WD":
@@ -208,7 +209,7 @@ namespace BillingService
             {
                 CUSTNAME = consumer.Name, ACCNO = consumer.AccountNumber, CYCLE = consumer.Cycle, WARD = consumer.Ward, CONSUMPTION = bill.Consumption,
                 BILLMONTH = bill.BillMonth, BILLINGMONTH = bill.BillingMonth, BILLDATE = bill.BillDate, PPIDATE = bill.PPIDate, DUEDATE = bill.DueDate,
-                BILLAMOUNT = bill.Amount.ToString(), BILLAMOUNTAFTERDUE = bill.AmountAfterDue.ToString(),
+                BILLAMOUNT = bill.Amount.ToString(CultureInfo.InvariantCulture), BILLAMOUNTAFTERDUE = bill.AmountAfterDue.ToString(CultureInfo.InvariantCulture),
                 PAIDAMOUNT = payments.Sum(p => p.Amount).ToString(), LastPMTDate = payments.LastOrDefault()?.CreatedOn ?? ""
             };
         }
@@ -290,8 +291,8 @@ namespace BillingService
         public string PPIDate { get; set; }
         public string DueDate { get; set; }
         public string Consumption { get; set; }
-        public int Amount { get; set; }
-        public int AmountAfterDue { get; set; }
+        public decimal Amount { get; set; }
+        public decimal AmountAfterDue { get; set; }
     }
 
     public class Payment

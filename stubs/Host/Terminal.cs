@@ -43,9 +43,19 @@ namespace Host
                 if (!string.IsNullOrEmpty(url))
                     Constants.SoapUrl = url;
                 app = new App();
-                app.ModalPushed += (sender, e) => e.Modal.IsPlatformEnabled = true;
+                // As a platform does, the page covered or uncovered by a modal page disappears or
+                // appears.
+                app.ModalPushing += (sender, e) => Top.SendDisappearing();
+                app.ModalPushed += (sender, e) =>
+                {
+                    e.Modal.IsPlatformEnabled = true;
+                    e.Modal.SendAppearing();
+                };
+                app.ModalPopping += (sender, e) => e.Modal.SendDisappearing();
+                app.ModalPopped += (sender, e) => Top.SendAppearing();
                 app.MainPage.IsPlatformEnabled = true;
                 app.SendStart();
+                app.MainPage.SendAppearing();
                 Show();
                 string line;
                 while ((line = input.ReadLine()) != null && line.Trim() != "quit")

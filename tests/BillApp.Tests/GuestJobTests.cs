@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using BillApp.Views;
 using Xunit;
 using static BillApp.Tests.HostSession;
 
@@ -12,10 +14,14 @@ namespace BillApp.Tests
         {
             using (var server = new BillingServer())
             {
-                var screens = Run(server, "tap Guest Login", "back");
+                bool covered = true, uncovered = false;
+                var screens = Run(server, new object[] { "tap Guest Login", "tap About Us" }.Concat(Wait(9))
+                    .Append(Do(() => covered = TickerRuns<GuestLanding>())).Append("back").Append(Do(() => uncovered = TickerRuns<GuestLanding>())).Append("back").ToArray());
                 Assert.StartsWith("> tap Guest Login\n[GuestLanding]\n  label lblMsg: WELCOME : GUEST\n"
                     + "  label lblECS: Avail Benefits of ECS. To get started Register in App FIRST !!!\n", screens[1]);
-                Assert.StartsWith("> back\n[Login]", screens[2]);
+                Assert.False(covered);
+                Assert.True(uncovered);
+                Assert.StartsWith("> back\n[Login]", screens[15]);
             }
         }
 
@@ -34,9 +40,16 @@ namespace BillApp.Tests
                 Assert.Contains("button btnPayBill: Pay Bill\n", screens[9]);
                 Assert.Contains("ALERT Error: User Mobile Number Required. [OK]", screens[10]);
                 Assert.Contains("entry txtMobileNumber: 9123456789\n", screens[12]);
-                const string address = "http://www.billing.example/Payment/Pay.aspx?ProcessType=QP&UserID=Guest&AccountName=2611&AccountNo=100200304&MobileNo=9123456789&BillAmount=360&PaymentType=Guest&VendorName=CCAvenue";
+                const string address = "https://www.billing.example/Payment/Pay.aspx?ProcessType=QP&UserID=Guest&AccountName=2611&AccountNo=100200304&MobileNo=9123456789&BillAmount=360&PaymentType=Guest&VendorName=CCAvenue";
                 Assert.Contains("[DisclaimerPopup]\n  label lblLink: " + address + "\n", screens[13]);
                 Assert.Contains("[DisclaimerPopup]\n  web view: " + address + "\n", screens[14]);
+            }
+
+            using (var server = new BillingServer(data => data["Bills"][10]["Amount"] = 360.75))
+            {
+                var screens = Run(server, "tap Guest Login", "tap Quick Pay", "type txtConsumerNumber 100200304", "tap View Details",
+                    "type txtMobileNumber 9123456789", "tap btnPayBill");
+                Assert.Contains("&AccountNo=100200304&MobileNo=9123456789&BillAmount=360.75&", screens[6]);
             }
         }
 
@@ -46,11 +59,15 @@ namespace BillApp.Tests
             using (var server = new BillingServer())
             {
                 var screens = Run(server, "tap Guest Login", "tap Scan", "tap Scan with Default Overlay",
-                    "type barcode BILLNO-100200304-0000000360", "tap Capture", "answer OK", "tap View Details");
+                    "type barcode BILLNO-100200304-0000000360", "tap Capture", "answer OK", "tap View Details",
+                    "back", "tap Scan", "tap Scan with Default Overlay", "type barcode 4006381333931", "tap Capture",
+                    "tap Scan with Default Overlay", "type barcode BILLNO-100200304-0000040000", "tap Capture");
                 Assert.StartsWith("> tap Scan with Default Overlay\n[ZXingScannerPage]", screens[3]);
                 Assert.Contains("ALERT BillResult: ConsumerNo : 100200304 ,BillAmt : 360 [OK]", screens[5]);
                 Assert.Contains("[QuickPay]\n  entry txtConsumerNumber: 100200304\n", screens[6]);
                 Assert.Contains("label lblConsumerName: Anil Shah\n", screens[7]);
+                Assert.StartsWith("> tap Capture\n[Scanning]\n", screens[12]);
+                Assert.Contains("ALERT BillResult: ConsumerNo : 100200304 ,BillAmt : 40000 [OK]", screens[15]);
             }
         }
 
@@ -72,13 +89,15 @@ namespace BillApp.Tests
         {
             using (var server = new BillingServer())
             {
-                var screens = Run(server, "tap Guest Login", "tap About Us", "tap Terms", "back", "tap Disclaimer", "back", "back");
+                var depth = 0;
+                var screens = Run(server, "tap Guest Login", "tap About Us", "tap Terms", "back", "tap Disclaimer", "back", "back", Do(() => depth = Modals.Count));
                 Assert.Contains("[AboutUs]\n  label lblAppVersion: App Version : " + App.Vers + "\n", screens[2]);
                 Assert.StartsWith("> tap Terms\n[Terms]", screens[3]);
                 Assert.StartsWith("> back\n[AboutUs]", screens[4]);
                 Assert.StartsWith("> tap Disclaimer\n[Disclaimer]", screens[5]);
                 Assert.StartsWith("> back\n[AboutUs]", screens[6]);
                 Assert.StartsWith("> back\n[GuestLanding]", screens[7]);
+                Assert.Equal(1, depth);
             }
         }
 

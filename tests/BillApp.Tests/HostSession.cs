@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
+using Xamarin.Forms;
 
 namespace BillApp.Tests
 {
@@ -43,6 +44,18 @@ namespace BillApp.Tests
         public static readonly string[] LogIn = { "type txtUsername ravi01", "type txtPassword Water@123", "tap Login", "answer OK" };
 
         public static object[] Then(this string[] first, params object[] more) => first.Cast<object>().Concat(more).ToArray();
+
+        /// <summary>A command that runs the action when the host reads it, then lets a second pass.</summary>
+        public static Func<string> Do(Action action) => () => { action(); return ""; };
+
+        /// <summary>The empty commands that let the given number of seconds pass.</summary>
+        public static string[] Wait(int seconds) => Enumerable.Repeat("", seconds).ToArray();
+
+        /// <summary>The pages on the app's modal stack, the bottom one first.</summary>
+        public static IReadOnlyList<Page> Modals => Application.Current.MainPage.Navigation.ModalStack;
+
+        /// <summary>Whether the ECS ticker of the top page of this type on the modal stack moves.</summary>
+        public static bool TickerRuns<T>() where T : Page => Modals.OfType<T>().Last().FindByName<Label>("lblECS").AnimationIsRunning("TranslateTo");
 
         sealed class Script : TextReader
         {

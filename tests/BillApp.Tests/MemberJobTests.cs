@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
+using BillApp.Views;
 using Xunit;
 using static BillApp.Tests.HostSession;
 
@@ -85,7 +87,7 @@ namespace BillApp.Tests
                     "type txtUsername ravi01", "type txtPassword Rain2027", "tap Login", "answer OK"));
                 Assert.StartsWith("> back\n[EditProfile]", screens[7]);
                 Assert.Contains("ALERT Error: Confirm Password must be same as New Password. [OK]", screens[12]);
-                Assert.Contains("ALERT Success: Current Password is incorrect. [OK]", screens[15]);
+                Assert.Contains("ALERT Failed: Current Password is incorrect. [OK]", screens[15]);
                 Assert.StartsWith("> answer OK\n[ChangePassword]", screens[16]);
                 Assert.Contains("ALERT Success: Password changed successfully. [OK]", screens[18]);
                 Assert.StartsWith("> answer OK\n[Login]", screens[19]);
@@ -113,6 +115,12 @@ namespace BillApp.Tests
                 Assert.StartsWith("> answer NO\n[Landing]", screens[21]);
                 Assert.Contains("ALERT Confirm: Do you want to Logout? [YES / NO]", screens[22]);
                 Assert.StartsWith("> answer YES\n[Login]", screens[23]);
+
+                bool covered = true, uncovered = false;
+                Run(server, LogIn.Then("tap Bill Payment").Concat(Wait(9)).Append(Do(() => covered = TickerRuns<Landing>()))
+                    .Append("back").Append(Do(() => uncovered = TickerRuns<Landing>())).ToArray());
+                Assert.False(covered);
+                Assert.True(uncovered);
             }
         }
 
@@ -208,6 +216,16 @@ namespace BillApp.Tests
                 Assert.Contains("ALERT Success: 3 Accounts Added Successfully. [OK]", screens[22]);
                 Assert.Contains("Added Count : 3\n", screens[22]);
             }
+
+            // With the server down neither list loads, and Remove All and Add All have nothing to do.
+            var down = new BillingServer();
+            using (down)
+            {
+                var screens = Run(down, LogIn.Then((Func<string>)(() => { down.Dispose(); return "tap Add Account"; }), "answer OK", "answer Ok", "answer OK",
+                    "tap Remove All", "answer Yes", "answer OK", "tap btnNonAddedAccount", "tap Add All", "answer Yes"));
+                Assert.DoesNotContain("The app stopped", string.Concat(screens));
+                Assert.Contains("[AddExistingAccount]", screens[14]);
+            }
         }
 
         [Fact]
@@ -222,9 +240,15 @@ namespace BillApp.Tests
                 Assert.Contains("label lblAccountNumber: 100200302\n", screens[7]);
                 Assert.Contains("label lblBillAmount: 1120\n", screens[7]);
                 Assert.Contains("button btnPayBill: Pay Bill\n", screens[7]);
-                const string address = "http://billpay.example/Payment/Pay.aspx?ProcessType=BP&UserID=ravi01&AccountName=2611&AccountNo=100200302&MobileNo=9876543210&BillAmount=1120&PaymentType=Debit&VendorName=CCAvenue";
+                const string address = "https://billpay.example/Payment/Pay.aspx?ProcessType=BP&UserID=ravi01&AccountName=2611&AccountNo=100200302&MobileNo=9876543210&BillAmount=1120&PaymentType=Debit&VendorName=CCAvenue";
                 Assert.Contains("[DisclaimerPopup]\n  label lblLink: " + address + "\n", screens[8]);
                 Assert.Contains("[DisclaimerPopup]\n  web view: " + address + "\n", screens[9]);
+            }
+
+            using (var server = new BillingServer(data => data["Bills"][2]["Amount"] = 540.5))
+            {
+                var screens = Run(server, LogIn.Then("tap Bill Payment", "tap btnPayBill"));
+                Assert.Contains("&AccountNo=100200301&MobileNo=9876543210&BillAmount=540.5&", screens[6]);
             }
         }
 
@@ -261,11 +285,11 @@ namespace BillApp.Tests
         [Fact]
         public void RegisterComplaint_NeedsTypeThenSubtype_AndSendsTheComplaintNumber()
         {
-            using (var server = new BillingServer())
+            using (var server = new BillingServer(LinkFarm))
             {
                 var screens = Run(server, LogIn.Then("tap Register Complaint", "tap txtSelectComplaint", "answer Ok", "tap txtAccount", "answer Shop",
                     "tap txtComplaintType", "answer 1-Billing", "type txtComplaint Bill is too high", "tap Submit", "answer OK",
-                    "tap txtSelectComplaint", "answer Wrong Bill Amount", "tap Submit"));
+                    "tap txtSelectComplaint", "answer Wrong Bill Amount", "tap Submit", "answer OK", "tap txtAccount", "answer Farm"));
                 Assert.Contains("label lblAccountNumber: 100200301\n", screens[5]);
                 Assert.Contains("ALERT Information: Kindly select complaint type. [Ok]", screens[6]);
                 Assert.Contains("label lblAccountNumber: 100200302\n", screens[9]);
@@ -276,6 +300,8 @@ namespace BillApp.Tests
                     + "  button txtSelectComplaint: Select Complaint\n  editor txtComplaint: \n", screens[17]);
                 Assert.Contains("ALERT Success: Complaint registered. Your Complaint Number is 100001. [OK]", screens[17]);
                 Assert.Equal("SMS to 9876543210: Your complaint is registered. Complaint Number: 100001.", server.Sms("9876543210"));
+                Assert.Contains("button txtAccount: Farm\n  button txtComplaintType", screens[20]);
+                Assert.Contains("ALERT Success: No Data Found [OK]", screens[20]);
             }
         }
 
@@ -292,10 +318,10 @@ namespace BillApp.Tests
         [Fact]
         public void CustomerSupport_ShowsTheWardOfTheAccount_AndDialsAndMailsIt()
         {
-            using (var server = new BillingServer())
+            using (var server = new BillingServer(LinkFarm))
             {
                 var screens = Run(server, LogIn.Then("tap Customer Support", "tap btnDial", "tap btnCallCenterDial", "tap btnEmail", "tap btnSortCodeDial",
-                    "tap txtAccount", "answer Shop"));
+                    "tap txtAccount", "answer Shop", "answer OK", "tap txtAccount", "answer Farm"));
                 Assert.Contains("label lblWARDNAME: Lake Ward\n  label lblwardaddress: Ward Office, 1 Lake Road\n  button btnDial: 02240001001\n"
                     + "  button btnCallCenterDial: 1800220101\n  button btnEmail: lakeward@utility-portal.example\n  button btnSortCodeDial: 1800\n", screens[5]);
                 Assert.StartsWith("> tap btnDial\nDial 02240001001\n", screens[6]);
@@ -304,7 +330,18 @@ namespace BillApp.Tests
                 Assert.StartsWith("> tap btnSortCodeDial\nDial 1800\n", screens[9]);
                 Assert.Contains("label lblWARDNAME: Market Ward\n", screens[11]);
                 Assert.Contains("ALERT Error: Ward LandLine Number is Not available [OK]", screens[11]);
+                Assert.Contains("label lblwardaddress: Ward Office, 9 Market Lane\n  button btnCallCenterDial: 1800220102\n", screens[12]);
+                Assert.Contains("ALERT Success: No Data Found [OK]", screens[14]);
+                Assert.DoesNotContain("button btnCallCenterDial", screens[14]);
             }
+        }
+
+        /// <summary>Links to the ready user, as "Farm", a consumer with no bill and no ward in the data.</summary>
+        static void LinkFarm(JsonNode data)
+        {
+            data["Consumers"].AsArray().Add(new JsonObject { ["AccountNumber"] = "100200309", ["Name"] = "Ravi Kumar", ["Address"] = "Farm Road",
+                ["MobileNo"] = "9000000009", ["Cycle"] = "C3", ["Ward"] = "W09" });
+            data["Users"][0]["Accounts"].AsArray().Add(new JsonObject { ["AccountName"] = "Farm", ["AccountNumber"] = "100200309" });
         }
 
         [Fact]
